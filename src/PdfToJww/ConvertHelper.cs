@@ -9,7 +9,6 @@ namespace PdfToJww
 
         public enum ExitCode { Complete, Fail, Cancel }
 
-        // .NET holds Shift_JIS only in the code pages provider.
         public static readonly Encoding ShiftJis = CodePagesEncodingProvider.Instance.GetEncoding(932)!;
 
         public static void ExecConversion(IWriter writer, string pdfPath, bool enableOverwrite, string pageText,
@@ -22,14 +21,13 @@ namespace PdfToJww
             {
                 using var document = PdfDocument.Open(pdfPath);
                 int count = document.NumberOfPages;
-                var pages = new SortedSet<int>();
-                // Numbers and ranges such as "1", "2,4" or "1-3,5".
+                SortedSet<int> pages = [];
                 foreach (var ends in pageText.Split(',').Select(part => part.Split('-')))
                 {
                     if (ends.Length > 2 || !int.TryParse(ends[0], out int first) || !int.TryParse(ends[^1], out int last)
                         || first < 1 || first > last || last > count)
                     {
-                        throw new Exception($"\"{pageText}\": pages must be numbers or ranges in 1-{count}.");
+                        throw new Exception($"{pageText}: pages must be in 1-{count}.");
                     }
                     pages.UnionWith(Enumerable.Range(first, last - first + 1));
                 }

@@ -1,21 +1,16 @@
-using System.Globalization;
-using System.Text;
-
 namespace PdfToJww
 {
-    // Writes R12 ASCII DXF in Shift_JIS, in mm from the page's lower left corner.
     public class DxfWriter : IWriter
     {
         public string Extension => ".dxf";
 
         public void Write(string path, List<PShape> shapes, double pageWidth, double pageHeight)
         {
-            var dxf = new StringBuilder();
-            // Group codes and values, a line each.
-            void Add(params object[] items) => Array.ForEach(items, item => dxf.Append(CultureInfo.InvariantCulture, $"{item}\r\n"));
+            using var dxf = new StreamWriter(path, false, ConvertHelper.ShiftJis);
+            void Add(params object[] items) => Array.ForEach(items, item => dxf.Write(FormattableString.Invariant($"{item}\r\n")));
             const double k = PdfConverter.MmPerPoint;
             Add(0, "SECTION", 2, "HEADER", 9, "$ACADVER", 1, "AC1009", 9, "$DWGCODEPAGE", 3, "ANSI_932", 0, "ENDSEC");
-            Add(0, "SECTION", 2, "TABLES", 0, "TABLE", 2, "LTYPE", 70, 1, 0, "LTYPE", 2, "DASHED", 70, 0, 3, "__ __",
+            Add(0, "SECTION", 2, "TABLES", 0, "TABLE", 2, "LTYPE", 70, 1, 0, "LTYPE", 2, "DASHED", 70, 0, 3, "",
                 72, 65, 73, 2, 40, 3.0, 49, 2.0, 49, -1.0, 0, "ENDTAB", 0, "ENDSEC", 0, "SECTION", 2, "ENTITIES");
             foreach (var shape in shapes)
             {
@@ -36,7 +31,6 @@ namespace PdfToJww
                 }
             }
             Add(0, "ENDSEC", 0, "EOF");
-            File.WriteAllText(path, dxf.ToString(), ConvertHelper.ShiftJis);
         }
     }
 }

@@ -2,7 +2,7 @@ using UglyToad.PdfPig.Core;
 
 namespace PdfToJww
 {
-    // Writes the layout of ../shared/jww-format.md.
+    // The layout of ../shared/jww-format.md.
     public class JwwWriter(double scale, int paperCode) : IWriter
     {
         public string Extension => ".jww";
@@ -30,29 +30,22 @@ namespace PdfToJww
             {
                 Ints(group == 0 ? 3 : 2, 0);
                 Doubles(scale);
-                Ints(0);
-                for (int layer = 0; layer < 16; layer++)
-                {
-                    Ints(group + layer == 0 ? 3 : 2, 0);
-                }
+                Ints([0, .. Enumerable.Range(0, 16).SelectMany(layer => new[] { group + layer == 0 ? 3 : 2, 0 })]);
             }
             w.Write(new byte[100]);
             Doubles(1);
             w.Write(new byte[368]);
-            // Screen and range magnifications, then 8 mark jumps.
             for (int i = 0; i < 10; i++)
             {
                 Doubles(1, 0, 0);
                 Ints(i < 2 ? [] : [0]);
             }
             w.Write(new byte[144]);
-            // Colours on the screen, then on the printer.
             for (int i = 0; i < 20; i++)
             {
                 Ints(i % 10 == 0 ? 0xFFFFFF : 0, 1);
                 Doubles(i < 10 ? [] : [0]);
             }
-            // Line types, random lines, double-length line types.
             for (int i = 0; i < 17; i++)
             {
                 w.Write(0xFF00FF00);
@@ -62,7 +55,7 @@ namespace PdfToJww
 
             Words(shapes.Count);
             // MFC numbers each new class and each shape from 1.
-            var classes = new Dictionary<string, int>();
+            Dictionary<string, int> classes = [];
             for (int i = 0; i < shapes.Count; i++)
             {
                 var name = shapes[i] switch { PLineShape => "CDataSen", PArcShape => "CDataEnko", _ => "CDataMoji" };
@@ -87,9 +80,8 @@ namespace PdfToJww
                         Ints(arc.SweepAngle >= 360 ? 1 : 0);
                         break;
                     case PTextShape text:
-                        var (sin, cos) = Math.SinCos(text.Angle * Math.PI / 180);
-                        Points(text.P0, text.P0.Translate(text.Width * cos, text.Width * sin));
-                        // Text type 0, then sizes in mm on the paper; the width is a letter's.
+                        Points(text.P0, text.End);
+                        // Sizes in mm on the paper; the width is a letter's.
                         Ints(0);
                         Doubles(text.Width / Math.Max(1, text.Text.Length) * k / scale, text.Height * k / scale, 0, text.Angle);
                         String("ＭＳ ゴシック");
