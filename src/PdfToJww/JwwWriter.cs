@@ -81,9 +81,9 @@ namespace PdfToJww
                         break;
                     case PTextShape text:
                         Points(text.P0, text.End);
-                        // Sizes in mm on the paper; the width is a letter's.
+                        // mm on the paper; the width is a letter's.
                         Ints(0);
-                        Doubles(text.Width / Math.Max(1, text.Text.Length) * k / scale, text.Height * k / scale, 0, text.Angle);
+                        Doubles(text.Width / Math.Max(1, text.Text.Length) * PdfConverter.MmPerPoint, text.Height * PdfConverter.MmPerPoint, 0, text.Angle);
                         String("ＭＳ ゴシック");
                         String(text.Text);
                         break;
