@@ -1,6 +1,5 @@
 using PdfToJww;
 using System;
-using System.Runtime.Versioning;
 
 namespace ptjc
 {
