@@ -116,7 +116,7 @@ namespace ptjc
                 }
                 // A new writer is built for every file, so no state carries over between inputs;
                 // scale and paper code only reach the JWW writer.
-                var writer = (opt.ToDxf) ? (IWriter)new DxfWriter() : (IWriter)new JwwWriter(opt.JwwScaleValue, opt.JwwPaperCode);
+                var writer = (opt.ToDxf) ? (IWriter)new DxfWriter() : new JwwWriter(opt.JwwScaleValue, opt.JwwPaperCode);
                 ConvertHelper.ExecConversion(writer, pdfFile, opt.EnableOverwrite, opt.PageNumber, opt.ConvertOptions,
                     preActionFunc: (max, pageList) =>
                     {
